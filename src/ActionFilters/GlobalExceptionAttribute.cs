@@ -1,0 +1,18 @@
+using System.Net.Http;
+using System.Web.Http.Controllers;
+using System.Web.Http.Filters;
+using Jalredex.TicketingSystem.API.ErrorHelper;
+
+namespace Jalredex.TicketingSystem.API.ActionFilters
+{
+    /// <summary>
+    /// Middleware for Api level exception
+    /// </summary>
+    public class GlobalExceptionAttribute : ExceptionFilterAttribute
+    {       
+        public GlobalExceptionAttribute()
+        {
+           
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Web.Http;
+using Jalredex.TicketingSystem.API.Models;
+using System.Web.OData;
+using Jalredex.TicketingSystem.API.Repository;
+using System.Web.OData.Query;
+using Jalredex.TicketingSystem.API.Filters;
+
+namespace Jalredex.TicketingSystem.API.Controllers
+{
+    public class ActivitiesController : ODataController
+    {
+        [EnableQuery(PageSize = 500, AllowedQueryOptions = AllowedQueryOptions.All)]
+        [JwtAuthentication]
+        public IQueryable<ActivityHistory> Get(ODataQueryOptions options)
+        {
+            string filterValue = string.Empty;
+
+            if (options.Filter != null
+                && options.Filter.FilterClause != null
+                && options.Filter.RawValue.ToLower().Contains("ticketnumber"))
+            {
+                Dictionary<string, object> _filterNode = new Dictionary<string, object>();
+                Helper.ODataQueryOptionsBuilder.TryNodeValue(options.Filter.FilterClause.Expression, _filterNode);
+
+                if (_filterNode != null
+                   && _filterNode.Count() > 0
+                   && _filterNode.ContainsKey("TicketNumber")
+                    )
+                {
+                    filterValue = _filterNode["TicketNumber"].ToString();
+                }
+            }
+
+            string url = Request.RequestUri.AbsoluteUri;
+
+            url = url.Split(new string[] { "odata" }, StringSplitOptions.RemoveEmptyEntries)[0];
+
+            return _ticket.GetTicketActivityList(filterValue, url).AsQueryable();
+        }
+
+
+        #region private variables
+        /// <summary>
+        /// Instance for ticket repository
+        /// </summary>
+        private ITicketRepository _ticket = new TicketRepository();
+        #endregion
+
+    }
+}

@@ -1,0 +1,22 @@
+using System.Web.Http;
+using WebActivatorEx;
+using Jalredex.TicketingSystem.API;
+using Swashbuckle.Application;
+
+[assembly: PreApplicationStartMethod(typeof(SwaggerConfig), "Register")]
+
+namespace Jalredex.TicketingSystem.API
+{
+    public class SwaggerConfig
+    {
+        public static void Register()
+        {
+            var thisAssembly = typeof(SwaggerConfig).Assembly;
+
+            GlobalConfiguration.Configuration 
+                .EnableSwagger(c => c.SingleApiVersion("v1", "Jalredex.TicketingSystem.API"))
+                .EnableSwaggerUi(c => {
+                });
+        }
+    }
+}

@@ -1,0 +1,75 @@
+using System;
+using System.Linq;
+using System.Web.Http;
+using System.Net.Http.Headers;
+using System.Net.Http;
+using Microsoft.OData.Edm;
+using System.Web.OData.Extensions;
+using System.Web.OData.Builder;
+using Jalredex.TicketingSystem.EntityModel;
+using Jalredex.TicketingSystem.API.Models;
+
+namespace Jalredex.TicketingSystem.API
+{
+    public static class WebApiConfig
+    {
+        public static void Register(HttpConfiguration config)
+        {
+            config.Filters.Add(new TicketingSystem.API.ActionFilters.LoggingFilterAttribute());
+            config.Filters.Add(new TicketingSystem.API.ActionFilters.GlobalExceptionAttribute());
+            config.Filters.Add(new AuthorizeAttribute());
+
+            // Web API routes
+            
+
+            config.MapHttpAttributeRoutes();
+
+            config.Routes.MapHttpRoute(
+                name: "ActionApi",
+                routeTemplate: "api/{controller}/{action}/{id}",
+                defaults: new { id = RouteParameter.Optional }
+            );
+
+            config.Routes.MapHttpRoute(
+                name: "DefaultApi",
+                routeTemplate: "api/{controller}/{id}",
+                defaults: new { id = RouteParameter.Optional }
+            );
+
+            config.Select().Expand().Filter().OrderBy().MaxTop(null).Count();
+
+            //for OData request
+            config.MapODataServiceRoute("odata", "odata", GetModel());
+        }
+
+        /// <summary>
+        /// OData Edm Model for entitysets
+        /// </summary>
+        /// <returns></returns>
+        private static IEdmModel GetModel()
+        {
+            var builder = new ODataConventionModelBuilder();
+            builder.EntitySet<CommentDto>("Comments");
+            
+            builder.EntitySet<Jalredex.TicketingSystem.API.Models.ActivityHistory>("Activities");
+            builder.EntitySet<Jalredex.TicketingSystem.EntityModel.CustomerContact>("CustomerContact");
+            builder.EntitySet<uspGetTickets_Result>("Tickets");
+            builder.EntitySet<EmailHistory>("EmailHistory");
+
+            /*below are standard assignments which should be available for the retrieved data for proper odata calls.*/
+            builder.EntityType<uspGetTickets_Result>().HasKey(x => x.TicketHeaderId);
+            builder.EntityType<CommentDto>().HasKey(x => x.TicketCommentsID);
+            builder.EntityType<Jalredex.TicketingSystem.API.Models.ActivityHistory>().HasKey(x => x.ActivityLogID);
+            builder.EntityType<EmailHistory>().HasKey(x => x.ID);
+
+            builder.EntitySet<Jalredex.TicketingSystem.EntityModel.CustomerContact>("CustomerContact");
+            builder.EntitySet<uspGetTickets_Result>("Tickets");
+            builder.EntitySet<CommentDto>("Comments");
+            builder.EntitySet<Jalredex.TicketingSystem.API.Models.ActivityHistory>("Activities");
+            builder.EntitySet<EmailHistory>("EmailHistories");
+            builder.EntitySet<TicketAttachment>("Attachments");
+
+            return builder.GetEdmModel();
+        }
+    }
+}
