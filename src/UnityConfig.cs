@@ -1,5 +1,5 @@
 using System.Web;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Web.Http;
 using Jalredex.TicketingSystem.API.Repository;
 using Unity.WebApi;

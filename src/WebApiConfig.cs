@@ -1,11 +1,14 @@
 using System;
 using System.Linq;
 using System.Web.Http;
+using System.Web.Http.ModelBinding;
+using System.Web.Http.ModelBinding.Binders;
 using System.Net.Http.Headers;
 using System.Net.Http;
 using Microsoft.OData.Edm;
-using System.Web.OData.Extensions;
-using System.Web.OData.Builder;
+using Microsoft.AspNet.OData.Extensions;
+using Microsoft.AspNet.OData.Builder;
+using Microsoft.AspNet.OData.Formatter;
 using Jalredex.TicketingSystem.EntityModel;
 using Jalredex.TicketingSystem.API.Models;
 
@@ -18,6 +21,8 @@ namespace Jalredex.TicketingSystem.API
             config.Filters.Add(new TicketingSystem.API.ActionFilters.LoggingFilterAttribute());
             config.Filters.Add(new TicketingSystem.API.ActionFilters.GlobalExceptionAttribute());
             config.Filters.Add(new AuthorizeAttribute());
+            config.Filters.Add(new TicketingSystem.API.Filters.ValidateModelAttribute());
+            config.Services.Insert(typeof(ModelBinderProvider), 0, new SimpleModelBinderProvider(typeof(string), new TicketingSystem.API.Helper.EmptyStringModelBinder()));
 
             // Web API routes
             
@@ -37,6 +42,10 @@ namespace Jalredex.TicketingSystem.API
             );
 
             config.Select().Expand().Filter().OrderBy().MaxTop(null).Count();
+
+            // With the OData formatters in the global list, OData controllers keep the JSON formatter
+            // too, so that the InvalidRequestRepresentation of ValidateModelAttribute can be written.
+            config.Formatters.InsertRange(0, ODataMediaTypeFormatters.Create());
 
             //for OData request
             config.MapODataServiceRoute("odata", "odata", GetModel());

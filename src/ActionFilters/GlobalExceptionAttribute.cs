@@ -1,7 +1,6 @@
 using System.Net.Http;
 using System.Web.Http.Controllers;
 using System.Web.Http.Filters;
-using Jalredex.TicketingSystem.API.ErrorHelper;
 
 namespace Jalredex.TicketingSystem.API.ActionFilters
 {

@@ -4,9 +4,9 @@ using System.Linq;
 using System.Net.Http;
 using System.Web.Http;
 using Jalredex.TicketingSystem.API.Models;
-using System.Web.OData;
+using Microsoft.AspNet.OData;
 using Jalredex.TicketingSystem.API.Repository;
-using System.Web.OData.Query;
+using Microsoft.AspNet.OData.Query;
 using Jalredex.TicketingSystem.API.Filters;
 
 namespace Jalredex.TicketingSystem.API.Controllers

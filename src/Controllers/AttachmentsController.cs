@@ -8,8 +8,8 @@ using Jalredex.TicketingSystem.API.Models;
 using System.IO;
 using System.Collections.Generic;
 using System.Web;
-using System.Web.OData;
-using System.Web.OData.Query;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Query;
 using System.Web.UI;
 namespace Jalredex.TicketingSystem.API.Controllers
 {

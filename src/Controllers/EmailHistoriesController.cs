@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Web.Http;
-using System.Web.OData;
-using System.Web.OData.Query;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Query;
 using Jalredex.TicketingSystem.API.Filters;
 using Jalredex.TicketingSystem.API.Repository;
 

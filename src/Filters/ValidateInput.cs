@@ -26,7 +26,7 @@ namespace Jalredex.TicketingSystem.API.Filters
                 List<ValidationResult> results = new List<ValidationResult>();
                 TicketingSystem.EntityModel.CustomerContact entity;
 
-                System.Web.OData.Delta<TicketingSystem.EntityModel.CustomerContact> delta = (System.Web.OData.Delta<TicketingSystem.EntityModel.CustomerContact>)filterContext.ActionArguments.LastOrDefault().Value;
+                Microsoft.AspNet.OData.Delta<TicketingSystem.EntityModel.CustomerContact> delta = (Microsoft.AspNet.OData.Delta<TicketingSystem.EntityModel.CustomerContact>)filterContext.ActionArguments.LastOrDefault().Value;
                 entity = delta.GetInstance();
                 int key = (int)filterContext.ActionArguments.FirstOrDefault().Value;
                 CustomerContact customerContact = _odataRepo.CustomerContacts(key);

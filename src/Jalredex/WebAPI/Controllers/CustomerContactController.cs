@@ -1,5 +1,5 @@
-using System.Web.OData;
-using System.Web.OData.Query;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Query;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity.Infrastructure;

@@ -1,10 +1,10 @@
-using System.Web.OData;
+using Microsoft.AspNet.OData;
 using System.Linq;
 using System.Web.Http;
 using Jalredex.TicketingSystem.API.ActionFilters;
 using Jalredex.TicketingSystem.API.Filters;
 using Jalredex.TicketingSystem.API.Repository;
-using System.Web.OData.Query;
+using Microsoft.AspNet.OData.Query;
 using Jalredex.TicketingSystem.EntityModel;
 using System.Web.Http.Description;
 using System.Web;

@@ -1,0 +1,30 @@
+using System;
+using Jalredex.TicketingSystem.API.Filters;
+
+namespace Jalredex.TicketingSystem.EntityModel
+{
+    [ExistingContacts]
+    public class CustomerContact
+    {
+        public int CustomerContactID { get; set; }
+        public string CompanyName { get; set; }
+        public string ContactFirstName { get; set; }
+        public string ContactLastName { get; set; }
+        public string Email { get; set; }
+        public string PhoneNumber { get; set; }
+        public string PhoneExt { get; set; }
+        public string Phone2 { get; set; }
+        public string PhoneExt2 { get; set; }
+        public string City { get; set; }
+        public string State { get; set; }
+        public string Country { get; set; }
+        public string Zip { get; set; }
+        public bool? IsActive { get; set; }
+        public string CreatedBy { get; set; }
+        public DateTime? CreatedDate { get; set; }
+        public string UpdatedBy { get; set; }
+        public DateTime? UpdatedDate { get; set; }
+        public int? IntuitiveCustomerID { get; set; }
+        public int? IntuitiveContactID { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Jalredex.TicketingSystem.EntityModel
+{
+    public class uspGetUserEnabledColumns_Result
+    {
+        public int ColumnID { get; set; }
+        public string ColumnName { get; set; }
+        public string DisplayName { get; set; }
+        public bool IsEnabled { get; set; }
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+
+namespace Jalredex.TicketingSystem.API.Models
+{
+    /// <summary>
+    /// A customer contact as the Intuitive ERP holds it.
+    /// </summary>
+    public class CustomerContactDto
+    {
+        public int IntuitiveCustomerID { get; set; }
+        public int IntuitiveContactID { get; set; }
+        public string CompanyName { get; set; }
+        public string ContactFirstName { get; set; }
+        public string ContactLastName { get; set; }
+        public string Email { get; set; }
+        public string PhoneNumber { get; set; }
+        public string PhoneExt { get; set; }
+        public string Phone2 { get; set; }
+        public string PhoneExt2 { get; set; }
+        public string City { get; set; }
+        public string State { get; set; }
+        public string Country { get; set; }
+        public string Zip { get; set; }
+        public DateTime? ModifiedDate { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Jalredex.TicketingSystem.API.Models
+{
+    public interface IFilterOption
+    {
+        string type { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Jalredex.TicketingSystem.API.Models
+{
+    public enum Status
+    {
+        InProgress,
+        Completed
+    }
+}
