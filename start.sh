@@ -60,7 +60,18 @@ echo $! > "$RUN/phone.pid"
 # The API under Mono's FastCGI server behind nginx.
 dotnet build "$ROOT/src/Jalredex.TicketingSystem.API.csproj" -nologo -v q
 mkdir -p "$ROOT/src/Uploads/Docs"
-fastcgi-mono-server4 /applications=/:"$ROOT/src" /socket=tcp:127.0.0.1:9000 /logfile="$RUN/fastcgi.log" >> "$RUN/fastcgi.out" 2>&1 &
+# A copy of the server with its own config: the legacy policy keeps an exception on a thread of
+# Mono's LDAP client (thrown when a directory connection closes) from ending the whole server.
+cp /usr/lib/mono/4.5/fastcgi-mono-server4.exe "$RUN/"
+cat > "$RUN/fastcgi-mono-server4.exe.config" <<CONF
+<configuration>
+    <dllmap dll="fpm_helper" target="libfpm_helper.so"/>
+    <runtime>
+        <legacyUnhandledExceptionPolicy enabled="true"/>
+    </runtime>
+</configuration>
+CONF
+mono "$RUN/fastcgi-mono-server4.exe" /applications=/:"$ROOT/src" /socket=tcp:127.0.0.1:9000 /logfile="$RUN/fastcgi.log" >> "$RUN/fastcgi.out" 2>&1 &
 echo $! > "$RUN/fastcgi.pid"
 mkdir -p "$RUN/nginx"
 cat > "$RUN/nginx.conf" <<CONF
