@@ -22,6 +22,7 @@ namespace Jalredex.TicketingSystem.API
             config.Filters.Add(new TicketingSystem.API.ActionFilters.GlobalExceptionAttribute());
             config.Filters.Add(new AuthorizeAttribute());
             config.Filters.Add(new TicketingSystem.API.Filters.ValidateModelAttribute());
+            // An empty query value such as "user=" reaches the action instead of failing ValidateModelAttribute.
             config.Services.Insert(typeof(ModelBinderProvider), 0, new SimpleModelBinderProvider(typeof(string), new TicketingSystem.API.Helper.EmptyStringModelBinder()));
 
             // Web API routes

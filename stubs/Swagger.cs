@@ -105,13 +105,7 @@ namespace Swashbuckle.Application
                         {
                             ["tags"] = new[] { description.ActionDescriptor.ControllerDescriptor.ControllerName },
                             ["operationId"] = description.ActionDescriptor.ControllerDescriptor.ControllerName + "_" + description.ActionDescriptor.ActionName,
-                            ["parameters"] = description.ParameterDescriptions.Select(p => new Dictionary<string, object>
-                            {
-                                ["name"] = p.Name,
-                                ["in"] = p.Source == ApiParameterSource.FromUri ? (path.Key.Contains("{" + p.Name + "}") ? "path" : "query") : "body",
-                                ["required"] = !p.ParameterDescriptor.IsOptional,
-                                ["type"] = "string"
-                            }).ToList(),
+                            ["parameters"] = description.ParameterDescriptions.Select(p => Parameter(p, path.Key)).ToList(),
                             ["responses"] = new Dictionary<string, object> { ["200"] = new Dictionary<string, string> { ["description"] = "OK" } }
                         };
                     }
@@ -129,6 +123,26 @@ namespace Swashbuckle.Application
                 mediaType = "application/json";
             }
             return Task.FromResult(new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(content, Encoding.UTF8, mediaType) });
+        }
+
+        private static Dictionary<string, object> Parameter(ApiParameterDescription parameter, string path)
+        {
+            var location = parameter.Source != ApiParameterSource.FromUri ? "body" : path.Contains("{" + parameter.Name + "}") ? "path" : "query";
+            var result = new Dictionary<string, object>
+            {
+                ["name"] = parameter.Name,
+                ["in"] = location,
+                ["required"] = location == "path" || !parameter.ParameterDescriptor.IsOptional
+            };
+            if (location == "body")
+            {
+                result["schema"] = new Dictionary<string, string> { ["type"] = "object" };
+            }
+            else
+            {
+                result["type"] = "string";
+            }
+            return result;
         }
     }
 }

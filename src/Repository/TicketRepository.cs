@@ -48,15 +48,21 @@ namespace Jalredex.TicketingSystem.API.Repository
         public void UpdateUserEnabledTicketListColumnList(string user, List<string> enabledColumns)
         {
             _db.Connection.Open();
-            using (var transaction = _db.Connection.BeginTransaction())
+            try
             {
-                _db.Connection.Execute("DELETE FROM UserTicketListColumn WHERE UserName = @user", new { user }, transaction);
-                _db.Connection.Execute(
-                    "INSERT INTO UserTicketListColumn (UserName, ColumnID) SELECT @user, ColumnID FROM TicketListColumn WHERE ColumnName = ANY(@enabledColumns)",
-                    new { user, enabledColumns = (enabledColumns ?? new List<string>()).ToArray() }, transaction);
-                transaction.Commit();
+                using (var transaction = _db.Connection.BeginTransaction())
+                {
+                    _db.Connection.Execute("DELETE FROM UserTicketListColumn WHERE UserName = @user", new { user }, transaction);
+                    _db.Connection.Execute(
+                        "INSERT INTO UserTicketListColumn (UserName, ColumnID) SELECT @user, ColumnID FROM TicketListColumn WHERE ColumnName = ANY(@enabledColumns)",
+                        new { user, enabledColumns = (enabledColumns ?? new List<string>()).ToArray() }, transaction);
+                    transaction.Commit();
+                }
             }
-            _db.Connection.Close();
+            finally
+            {
+                _db.Connection.Close();
+            }
         }
 
         public List<TicketType> GetTicketTypes()
