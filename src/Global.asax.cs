@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Linq;
 using System.Web;
 using System.Web.Http;
@@ -18,7 +19,12 @@ namespace Jalredex.TicketingSystem.API
         /// </summary>
         protected void Application_BeginRequest()
         {
-            var origin = Request.Params["HTTP_ORIGIN"] ?? "*";
+            var origin = Request.Params["HTTP_ORIGIN"];
+            // Only the origins of the CorsOrigins setting are echoed with credentials allowed.
+            if (origin == null || !ConfigurationManager.AppSettings["CorsOrigins"].Split(',').Contains(origin))
+            {
+                origin = "*";
+            }
 
             HttpContext.Current.Response.AddHeader("Access-Control-Allow-Origin", origin);
             HttpContext.Current.Response.AddHeader("Access-Control-Allow-Methods", "GET, POST, PUT, DELETE, OPTIONS,PATCH, MERGE");

@@ -18,12 +18,9 @@ namespace Jalredex.TicketingSystem.API.ActionFilters
             {
                 username = filterContext.RequestContext.Principal.Identity.Name;
             }
-            // Replacing the global trace writer on every request is shared across concurrent
-            // requests, so a trace written by one request may carry another request's user name.
-            GlobalConfiguration.Configuration.Services.Replace(typeof(ITraceWriter), new NLogger(username));
             // The action arguments are passed as the trace data, so request bodies such as login
             // credentials reach the log.
-            GlobalConfiguration.Configuration.Services.GetTraceWriter()
+            new NLogger(username)
                             .Info(filterContext.Request, "Controller : " + filterContext.ControllerContext.ControllerDescriptor.ControllerType.FullName +
                                                                        Environment.NewLine + "Action : " + filterContext.ActionDescriptor.ActionName, "JSON", filterContext.ActionArguments);
 

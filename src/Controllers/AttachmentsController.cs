@@ -29,7 +29,7 @@ namespace Jalredex.TicketingSystem.API.Controllers
                 try
                 {
                     DirectoryInfo di = new DirectoryInfo(HttpContext.Current.Server.MapPath("~/Uploads/Docs/" + ticketId.ToString()));
-                    if ((di.GetFiles().Length > 0))
+                    if (File.Exists(Path.Combine(di.FullName, item.FileName)))
                     {
                         tktattachmentList.Add(item);
                     }

@@ -1,21 +1,23 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Web.Http;
 
+using Jalredex.TicketingSystem.API.Filters;
 using Jalredex.TicketingSystem.API.Repository;
 using Jalredex.TicketingSystem.EntityModel;
 using Jalredex.TicketingSystem.API.Models;
 
 namespace Jalredex.TicketingSystem.API.Controllers
 {
+    [JwtAuthentication]
     public class ContactSyncController : ApiController
     {
         private readonly ICustomerSyncRepository _repo = new CustomerSyncRepository();
         private static NLog.Logger _logger = NLog.LogManager.GetCurrentClassLogger();
 
         [HttpPost]
-        [AllowAnonymous]
         [ActionName("CustomerContact")]
         public IHttpActionResult SyncCustomerContact() 
         {
@@ -45,12 +47,12 @@ namespace Jalredex.TicketingSystem.API.Controllers
             catch(Exception e)
             {
                 _logger.Error(e);                
+                return Content(HttpStatusCode.InternalServerError, resp);
             }                      
             return Ok(resp);
         }
 
         [HttpPost]
-        [AllowAnonymous]
         [ActionName("InitialCustomerContact")]
         public IHttpActionResult SyncInitialCustomerContact()
         {

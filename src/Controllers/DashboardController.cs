@@ -130,13 +130,12 @@ namespace Jalredex.TicketingSystem.API.Controllers
 
 
 
-                // Value throws for a ticket with no due date once an earlier term passes, so every
-                // counted row is expected to carry DueDateOffset.
+                // A ticket with no due date is neither overdue nor critical.
                 TicketsOverdue = new Dashboard()
                 {
                     DashboardID = 3,
                     Header = "Tickets Overdue",
-                    Count = queryTickets.Where(i => i.DueDateOffset.Value <= localDateTime & i.Status == "In Progress").Count(),
+                    Count = queryTickets.Where(i => i.DueDateOffset <= localDateTime & i.Status == "In Progress").Count(),
                     QuerystringUrl = overdueQueryParameter
                 };
 
@@ -144,7 +143,7 @@ namespace Jalredex.TicketingSystem.API.Controllers
                 {
                     DashboardID = 4,
                     Header = "Critical",
-                    Count = queryTickets.Where(i => i.Status == "In Progress" && i.DueDateOffset.Value <= localDateTime.AddDays(-10)).Count(),
+                    Count = queryTickets.Where(i => i.Status == "In Progress" && i.DueDateOffset <= localDateTime.AddDays(-10)).Count(),
                     QuerystringUrl = CriticalQueryParameter
 
                 };
@@ -181,7 +180,7 @@ namespace Jalredex.TicketingSystem.API.Controllers
                 {
                     DashboardID = 3,
                     Header = "Tickets Overdue",
-                    Count = queryTickets.Where(i => i.DueDateOffset.Value <= localDateTime & i.Status == "In Progress" && i.Owner.ToLower().Contains(user.ToLower())).Count(),
+                    Count = queryTickets.Where(i => i.DueDateOffset <= localDateTime & i.Status == "In Progress" && i.Owner.ToLower().Contains(user.ToLower())).Count(),
                     QuerystringUrl = overdueQueryParameter
                 };
 
@@ -189,7 +188,7 @@ namespace Jalredex.TicketingSystem.API.Controllers
                 {
                     DashboardID = 4,
                     Header = "Critical",
-                    Count = queryTickets.Where(i => i.Owner.ToLower().Contains(user.ToLower()) && i.Status == "In Progress" && i.DueDateOffset.Value <= localDateTime.AddDays(-10)).Count(),
+                    Count = queryTickets.Where(i => i.Owner.ToLower().Contains(user.ToLower()) && i.Status == "In Progress" && i.DueDateOffset <= localDateTime.AddDays(-10)).Count(),
                     QuerystringUrl = CriticalQueryParameter
                 };
 
@@ -343,7 +342,7 @@ namespace Jalredex.TicketingSystem.API.Controllers
                 var High = new GetOpenTicketStatus_Result
                 {
                     Name = "High",
-                    Overdue = queryTickets.Where(i => i.DueDateOffset.Value <= localDateTime.AddDays(-1) && i.Status == "In Progress" && i.Priority == "High").Count(),
+                    Overdue = queryTickets.Where(i => i.DueDateOffset <= localDateTime.AddDays(-1) && i.Status == "In Progress" && i.Priority == "High").Count(),
                     Totalcount = queryTickets.Where(i => i.Priority == "High" && i.Status == "In Progress").Count()
                 };
                 times.Add(High);
@@ -355,7 +354,7 @@ namespace Jalredex.TicketingSystem.API.Controllers
                 var Low = new GetOpenTicketStatus_Result
                 {
                     Name = "Low",
-                    Overdue = queryTickets.Where(i => i.DueDateOffset.Value <= localDateTime.AddDays(-1) && i.Status == "In Progress" && i.Priority == "Low").Count(),
+                    Overdue = queryTickets.Where(i => i.DueDateOffset <= localDateTime.AddDays(-1) && i.Status == "In Progress" && i.Priority == "Low").Count(),
                     Totalcount = queryTickets.Where(i => i.Priority == "Low" && i.Status == "In Progress").Count()
                 };
                 times.Add(Low);
@@ -364,7 +363,7 @@ namespace Jalredex.TicketingSystem.API.Controllers
                 var Medium = new GetOpenTicketStatus_Result
                 {
                     Name = "Medium",
-                    Overdue = queryTickets.Where(i => i.DueDateOffset.Value <= localDateTime.AddDays(-1) && i.Status == "In Progress" && i.Priority == "Medium").Count(),
+                    Overdue = queryTickets.Where(i => i.DueDateOffset <= localDateTime.AddDays(-1) && i.Status == "In Progress" && i.Priority == "Medium").Count(),
                     Totalcount = queryTickets.Where(i => i.Priority == "Medium" && i.Status == "In Progress").Count()
                 };
                 times.Add(Medium);
@@ -373,7 +372,7 @@ namespace Jalredex.TicketingSystem.API.Controllers
                 var Normal = new GetOpenTicketStatus_Result
                 {
                     Name = "Normal",
-                    Overdue = queryTickets.Where(i => i.DueDateOffset.Value <= localDateTime.AddDays(-1) && i.Status == "In Progress" && i.Priority == "Normal").Count(),
+                    Overdue = queryTickets.Where(i => i.DueDateOffset <= localDateTime.AddDays(-1) && i.Status == "In Progress" && i.Priority == "Normal").Count(),
                     Totalcount = queryTickets.Where(i => i.Priority == "Normal" && i.Status == "In Progress").Count()
                 };
                 times.Add(Normal);
@@ -382,7 +381,7 @@ namespace Jalredex.TicketingSystem.API.Controllers
                 var Total = new GetOpenTicketStatus_Result
                 {
                     Name = "Total",
-                    Overdue = queryTickets.Where(i => i.DueDateOffset.Value <= localDateTime.AddDays(-1) && i.Status == "In Progress"
+                    Overdue = queryTickets.Where(i => i.DueDateOffset <= localDateTime.AddDays(-1) && i.Status == "In Progress"
                     & i.Status == "In Progress").Count(),
                     Totalcount = allCount
                 };
@@ -390,11 +389,12 @@ namespace Jalredex.TicketingSystem.API.Controllers
             }
             else
             {
+                var owners = users.ToLower().Split(',').Select(u => u.Trim()).ToList();
                 var High = new GetOpenTicketStatus_Result
                 {
                     Name = "High",
-                    Overdue = queryTickets.Where(i => i.DueDateOffset.Value <= localDateTime.AddDays(-1) && i.Priority == "High" && i.Status == "In Progress" && users.ToLower().Contains(i.Owner.ToLower())).Count(),
-                    Totalcount = queryTickets.Where(i => i.Priority == "High" && i.Status == "In Progress" && users.ToLower().Contains(i.Owner.ToLower())).Count()
+                    Overdue = queryTickets.Where(i => i.DueDateOffset <= localDateTime.AddDays(-1) && i.Priority == "High" && i.Status == "In Progress" && owners.Contains(i.Owner.ToLower())).Count(),
+                    Totalcount = queryTickets.Where(i => i.Priority == "High" && i.Status == "In Progress" && owners.Contains(i.Owner.ToLower())).Count()
                 };
                 times.Add(High);
                 allCount = allCount + (int)High.Totalcount;
@@ -402,8 +402,8 @@ namespace Jalredex.TicketingSystem.API.Controllers
                 var Low = new GetOpenTicketStatus_Result
                 {
                     Name = "Low",
-                    Overdue = queryTickets.Where(i => i.DueDateOffset.Value <= localDateTime.AddDays(-1) && i.Priority == "Low" && i.Status == "In Progress" && users.ToLower().Contains(i.Owner.ToLower())).Count(),
-                    Totalcount = queryTickets.Where(i => i.Priority == "Low" && i.Status == "In Progress" && users.ToLower().Contains(i.Owner.ToLower())).Count()
+                    Overdue = queryTickets.Where(i => i.DueDateOffset <= localDateTime.AddDays(-1) && i.Priority == "Low" && i.Status == "In Progress" && owners.Contains(i.Owner.ToLower())).Count(),
+                    Totalcount = queryTickets.Where(i => i.Priority == "Low" && i.Status == "In Progress" && owners.Contains(i.Owner.ToLower())).Count()
                 };
                 times.Add(Low);
                 allCount = allCount + (int)Low.Totalcount;
@@ -411,8 +411,8 @@ namespace Jalredex.TicketingSystem.API.Controllers
                 var Medium = new GetOpenTicketStatus_Result
                 {
                     Name = "Medium",
-                    Overdue = queryTickets.Where(i => i.DueDateOffset.Value <= localDateTime.AddDays(-1) && i.Priority == "Medium" && i.Status == "In Progress" && users.ToLower().Contains(i.Owner.ToLower())).Count(),
-                    Totalcount = queryTickets.Where(i => i.Priority == "Medium" && i.Status == "In Progress" && users.ToLower().Contains(i.Owner.ToLower())).Count()
+                    Overdue = queryTickets.Where(i => i.DueDateOffset <= localDateTime.AddDays(-1) && i.Priority == "Medium" && i.Status == "In Progress" && owners.Contains(i.Owner.ToLower())).Count(),
+                    Totalcount = queryTickets.Where(i => i.Priority == "Medium" && i.Status == "In Progress" && owners.Contains(i.Owner.ToLower())).Count()
                 };
                 times.Add(Medium);
                 allCount = allCount + (int)Medium.Totalcount;
@@ -420,8 +420,8 @@ namespace Jalredex.TicketingSystem.API.Controllers
                 var Normal = new GetOpenTicketStatus_Result
                 {
                     Name = "Normal",
-                    Overdue = queryTickets.Where(i => i.DueDateOffset.Value <= localDateTime.AddDays(-1) && i.Priority == "Normal" && i.Status == "In Progress" && users.ToLower().Contains(i.Owner.ToLower())).Count(),
-                    Totalcount = queryTickets.Where(i => i.Priority == "Normal" && i.Status == "In Progress" && users.ToLower().Contains(i.Owner.ToLower())).Count()
+                    Overdue = queryTickets.Where(i => i.DueDateOffset <= localDateTime.AddDays(-1) && i.Priority == "Normal" && i.Status == "In Progress" && owners.Contains(i.Owner.ToLower())).Count(),
+                    Totalcount = queryTickets.Where(i => i.Priority == "Normal" && i.Status == "In Progress" && owners.Contains(i.Owner.ToLower())).Count()
                 };
                 times.Add(Normal);
                 allCount = allCount + (int)Normal.Totalcount;
@@ -429,7 +429,7 @@ namespace Jalredex.TicketingSystem.API.Controllers
                 var Total = new GetOpenTicketStatus_Result
                 {
                     Name = "Total",
-                    Overdue = queryTickets.Where(i => i.DueDateOffset.Value <= localDateTime.AddDays(-1) && i.Status == "In Progress" && users.ToLower().Contains(i.Owner.ToLower())).Count(),
+                    Overdue = queryTickets.Where(i => i.DueDateOffset <= localDateTime.AddDays(-1) && i.Status == "In Progress" && owners.Contains(i.Owner.ToLower())).Count(),
                     Totalcount = allCount
                 };
                 times.Add(Total);
@@ -458,14 +458,14 @@ namespace Jalredex.TicketingSystem.API.Controllers
             // The three windows are consecutive with no overlap: [now, now+1d], (now+1d, now+4d],
             // (now+4d, now+10d]; for example, a due time exactly 24 hours ahead counts in "today",
             // not in "3 Days".
-            var TodayCounts = queryTickets.Where(x => x.Owner.ToLower().Contains(currentUser.Name.ToLower()) && x.DueDateOffset.Value >= localDateTime
-           && x.DueDateOffset.Value <= localDateTime.AddDays(1) && x.Status == "In Progress").Count();
+            var TodayCounts = queryTickets.Where(x => x.Owner.ToLower().Contains(currentUser.Name.ToLower()) && x.DueDateOffset >= localDateTime
+           && x.DueDateOffset <= localDateTime.AddDays(1) && x.Status == "In Progress").Count();
 
-            var DaysCounts = queryTickets.Where(x => x.Owner.ToLower().Contains(currentUser.Name.ToLower()) && x.DueDateOffset.Value > localDateTime.AddDays(1)
-            && x.DueDateOffset.Value <= localDateTime.AddDays(4) && x.Status == "In Progress").Count();
+            var DaysCounts = queryTickets.Where(x => x.Owner.ToLower().Contains(currentUser.Name.ToLower()) && x.DueDateOffset > localDateTime.AddDays(1)
+            && x.DueDateOffset <= localDateTime.AddDays(4) && x.Status == "In Progress").Count();
 
-            var DaysCount = queryTickets.Where(x => x.Owner.ToLower().Contains(currentUser.Name.ToLower()) && x.DueDateOffset.Value > localDateTime.AddDays(4)
-          && x.DueDateOffset.Value <= localDateTime.AddDays(10) && x.Status == "In Progress").Count();
+            var DaysCount = queryTickets.Where(x => x.Owner.ToLower().Contains(currentUser.Name.ToLower()) && x.DueDateOffset > localDateTime.AddDays(4)
+          && x.DueDateOffset <= localDateTime.AddDays(10) && x.Status == "In Progress").Count();
 
             Dictionary<string, IFilterOption> mytoday = new Dictionary<string, IFilterOption>();
             // The grid filters use whole UTC calendar days (today; +1 to +3; +4 to +10) while the
@@ -535,8 +535,8 @@ namespace Jalredex.TicketingSystem.API.Controllers
             policy.SlidingExpiration = TimeSpan.FromMinutes(2);
 
             List<uspGetTickets_Result> tickets = new List<uspGetTickets_Result>();
-            // The entry is read twice, so it can expire between the check and the second read; a
-            // null list then reaches the callers, whose queries would fail on it.
+            // The entry is read twice, so it can expire between the check and the second read; the
+            // list is then read anew.
             if (cache.Get(ticketsListKey) == null)
             {
                 tickets = _odataRepo.uspGetTickets();
@@ -546,7 +546,7 @@ namespace Jalredex.TicketingSystem.API.Controllers
             }
             else
             {
-                tickets = cache.Get(ticketsListKey) as List<uspGetTickets_Result>;
+                tickets = cache.Get(ticketsListKey) as List<uspGetTickets_Result> ?? _odataRepo.uspGetTickets();
             }
             return tickets;
         }

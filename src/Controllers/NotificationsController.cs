@@ -59,7 +59,7 @@ namespace Jalredex.TicketingSystem.API.Controllers
                                 UserName = currentUser.Name,
                                 EmailType = email.EmailType
                             });
-                        });
+                        }).GetAwaiter().GetResult();
                         return Ok("Message sent");
                     }
                     catch (Exception ex)

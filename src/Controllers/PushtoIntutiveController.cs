@@ -11,11 +11,12 @@ namespace Jalredex.TicketingSystem.API.Controllers
     public class PushtoIntutiveController : ApiController
     {
         private readonly IPushtoIntutiveRepository _pushIntuitiveRepo;
-        private readonly IOdataRepository _iodataRepo = new OdataRepository();
+        private readonly IOdataRepository _iodataRepo;
 
         public PushtoIntutiveController(IPushtoIntutiveRepository _IpushIntRepo, IOdataRepository _IodataRepo)
         {
             _pushIntuitiveRepo = _IpushIntRepo;
+            _iodataRepo = _IodataRepo;
         }
 
         [HttpGet, ActionName("CustomerType")]

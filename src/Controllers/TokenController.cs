@@ -38,8 +38,7 @@ namespace Jalredex.TicketingSystem.API.Controllers
                 }
                 if (loginResult.Authenticated)
                 {
-                    // NotifyOnGoingCall is async void, so its exceptions are not caught by this
-                    // try block and the login result does not wait for it.
+                    // The login result waits for NotifyOnGoingCall, whose exceptions are caught below.
                     NotifyOnGoingCall(userdto.email.ToLower());
                 }
                 return loginResult;
@@ -52,18 +51,17 @@ namespace Jalredex.TicketingSystem.API.Controllers
             }
         }
 
-        private async void NotifyOnGoingCall(string userName)
+        private void NotifyOnGoingCall(string userName)
         {
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             client.BaseAddress = new Uri(ConfigurationManager.AppSettings["SignalR"]);
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-            // .Result blocks this thread until the notification service answers, even though the
-            // method is async.
-            HttpResponseMessage Res = client.GetAsync("api/Phone/NotifyOnGoingCall?userName=" + Uri.EscapeDataString(userName)).Result;
+            // .Result blocks this thread until the notification service answers.
+            using HttpResponseMessage Res = client.GetAsync("api/Phone/NotifyOnGoingCall?userName=" + Uri.EscapeDataString(userName)).Result;
             if (Res.IsSuccessStatusCode)
             {
                 // Parse the response body.
-                string Users = await Res.Content.ReadAsAsync<string>();
+                string Users = Res.Content.ReadAsAsync<string>().Result;
                 _logger.Info(string.Format("Notify user {0} for on going call -- response {1}", userName, Users));
             }
             else

@@ -74,9 +74,9 @@ namespace Jalredex.TicketingSystem.API.Controllers
             userlist = user.GetAllUsers();
             foreach (var item in userlist)
             {
-                // Unlike the name lookup there is no duplicate check, so two users sharing an
-                // e-mail make Add throw; e-mails are also neither trimmed nor lower-cased.
-                if (!string.IsNullOrWhiteSpace(item.Email))
+                // As in the name lookup, a repeated e-mail is added once; e-mails are neither
+                // trimmed nor lower-cased.
+                if (!string.IsNullOrWhiteSpace(item.Email) && !lookup.ContainsKey(item.Email))
                 {
                     lookup.Add(item.Email, null);
                 }

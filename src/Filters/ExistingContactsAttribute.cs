@@ -27,14 +27,14 @@ namespace Jalredex.TicketingSystem.API.Filters
                     return new ValidationResult($"Customer {customerContact.ContactFirstName} {customerContact.ContactLastName} with company {customerContact.CompanyName} and phone number {customerContact.PhoneNumber} already exist.");
                 }
 
-                if (query.Any(i => i.PhoneNumber == customerContact.PhoneNumber))
+                if (!string.IsNullOrEmpty(customerContact.PhoneNumber) && query.Any(i => i.PhoneNumber == customerContact.PhoneNumber))
                 {
                     ValidationResult vr = new ValidationResult($"Phone Number {customerContact.PhoneNumber} already exist");
 
                     return vr;
                 }
 
-                if (query.Any(i => i.Email == customerContact.Email))
+                if (!string.IsNullOrEmpty(customerContact.Email) && query.Any(i => i.Email == customerContact.Email))
                 {
                     ValidationResult vr = new ValidationResult($"Email ID {customerContact.Email} already exist");
 

@@ -43,7 +43,7 @@ namespace Jalredex.TicketingSystem.API.Tests
                 { 1, 2, 1, "bob@jalredex.local", "alice@jalredex.local", 1, 1, -1.0, 0.5 },
                 { 2, 2, 3, "bob@jalredex.local", "", 1, 2, -2.0, -2.0 },
                 { 3, 2, 4, "alice@jalredex.local", "bob@jalredex.local", 2, 3, -20.0, -15.0 },
-                { 4, 4, 2, "bob@jalredex.local", "", 3, 1, -1.0, 2.0 },
+                { 4, 4, 2, "bob@jalredex.local", "", 3, 1, -1.0, null },
                 { 5, 2, 2, "bob@jalredex.local", "", 4, 4, 0.0, 2.0 },
                 { 6, 2, 1, "alice@jalredex.local", "", 2, 2, -1.0, 6.0 },
             };
@@ -53,7 +53,7 @@ namespace Jalredex.TicketingSystem.API.Tests
                     "INSERT INTO TicketHeader (TicketNumber, Subject, StatusID, PriorityID, Owner, Followings, TicketTypeID, ContactModeID, CreatedDate, DueDate) " +
                     "VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9) RETURNING TicketHeaderId",
                     "TK-" + tickets[i, 0], "Subject " + tickets[i, 0], tickets[i, 1], tickets[i, 2], tickets[i, 3], tickets[i, 4], tickets[i, 5], tickets[i, 6],
-                    Now.AddDays((double)tickets[i, 7]), Now.AddDays((double)tickets[i, 8]));
+                    Now.AddDays((double)tickets[i, 7]), tickets[i, 8] == null ? null : (object)Now.AddDays((double)tickets[i, 8]));
             }
         }
 

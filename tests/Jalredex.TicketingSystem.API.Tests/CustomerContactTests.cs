@@ -88,15 +88,18 @@ namespace Jalredex.TicketingSystem.API.Tests
         }
 
         [Fact]
-        public void PutReplacesTheContact()
+        public void PutReplacesTheContactAndReportsAFailedSave()
         {
             var id = Create("put");
+            var tooLong = new { CustomerContactID = id, CompanyName = new string('x', 201) };
+            Assert.Equal(HttpStatusCode.BadRequest, _api.Send(HttpMethod.Put, "odata/CustomerContact(" + id + ")", _api.User, tooLong).Status);
             _api.Send(HttpMethod.Put, "odata/CustomerContact(" + id + ")", _api.User,
                 new { CustomerContactID = id, CompanyName = "Initech", ContactFirstName = "Peter", IsActive = true });
             var contact = Contact(id);
             Assert.Equal("Initech", (string)contact["CompanyName"]);
             Assert.Equal("Peter", (string)contact["ContactFirstName"]);
             Assert.Null((string)contact["City"]);
+            Assert.Equal("bob@jalredex.local", (string)contact["UpdatedBy"]);
         }
 
         [Fact]

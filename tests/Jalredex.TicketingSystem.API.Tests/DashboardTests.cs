@@ -7,7 +7,7 @@ using Xunit;
 namespace Jalredex.TicketingSystem.API.Tests
 {
     /// <summary>
-    /// Counts over the tickets of the fixture: TK-1..TK-6, where TK-4 alone is completed.
+    /// Counts over the tickets of the fixture: TK-1..TK-6, where TK-4 alone is completed and has no due date.
     /// </summary>
     [Collection("Api")]
     public class DashboardTests

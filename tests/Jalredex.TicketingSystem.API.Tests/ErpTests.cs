@@ -22,7 +22,7 @@ namespace Jalredex.TicketingSystem.API.Tests
 
         private string Sync(string action)
         {
-            return (string)_api.Send(HttpMethod.Post, "api/ContactSync/" + action, null, null).Body;
+            return (string)_api.Send(HttpMethod.Post, "api/ContactSync/" + action, _api.Admin, null).Body;
         }
 
         private int AddErpContact(string lastName)
@@ -39,6 +39,7 @@ namespace Jalredex.TicketingSystem.API.Tests
         [Fact]
         public void InitialSyncCopiesEveryErpContactAndLogsIt()
         {
+            Assert.Equal(HttpStatusCode.Unauthorized, _api.Send(HttpMethod.Post, "api/ContactSync/InitialCustomerContact", null, null).Status);
             Assert.Equal(NothingToSync, Sync("InitialCustomerContact"));
             var first = AddErpContact("first");
             Assert.Equal(Synced, Sync("InitialCustomerContact"));

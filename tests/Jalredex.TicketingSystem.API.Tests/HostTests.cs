@@ -16,14 +16,14 @@ namespace Jalredex.TicketingSystem.API.Tests
         }
 
         [Fact]
-        public void EveryResponseCarriesTheCorsHeadersWithTheOriginEchoed()
+        public void EveryResponseCarriesTheCorsHeadersWithOnlyAConfiguredOriginEchoed()
         {
-            foreach (var method in new[] { HttpMethod.Get, new HttpMethod("OPTIONS") })
+            foreach (var (method, origin, allowed) in new[] { (HttpMethod.Get, "http://localhost:4200", "http://localhost:4200"), (new HttpMethod("OPTIONS"), "http://localhost:4200", "http://localhost:4200"), (HttpMethod.Get, "http://other.example", "*") })
             {
                 var request = new HttpRequestMessage(method, "odata/Tickets");
-                request.Headers.Add("Origin", "http://front.example");
+                request.Headers.Add("Origin", origin);
                 var response = _api.Raw(request);
-                Assert.Equal("http://front.example", response.Headers.GetValues("Access-Control-Allow-Origin").Single());
+                Assert.Equal(allowed, response.Headers.GetValues("Access-Control-Allow-Origin").Single());
                 Assert.Contains("PATCH", response.Headers.GetValues("Access-Control-Allow-Methods").Single());
                 Assert.Contains("authorization", response.Headers.GetValues("Access-Control-Allow-Headers").Single());
                 Assert.Equal("true", response.Headers.GetValues("Access-Control-Allow-Credentials").Single());

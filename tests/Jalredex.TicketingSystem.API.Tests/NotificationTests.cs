@@ -62,6 +62,12 @@ namespace Jalredex.TicketingSystem.API.Tests
         }
 
         [Fact]
+        public void AMailThatCannotBeSentIsReportedAsAnError()
+        {
+            Assert.Equal(HttpStatusCode.InternalServerError, _api.Send(HttpMethod.Post, "api/Notifications", _api.User, new { ToAddress = "", Subject = "unsent" }).Status);
+        }
+
+        [Fact]
         public void WithoutATokenNothingIsSent()
         {
             Assert.Equal(HttpStatusCode.Unauthorized, Send("anonymous", "Other", null).Status);

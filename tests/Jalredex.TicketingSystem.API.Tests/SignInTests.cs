@@ -46,10 +46,10 @@ namespace Jalredex.TicketingSystem.API.Tests
         public void UsersAreTheTicketingGroupsMembers()
         {
             var users = _api.Get("api/Users/GetUsers", _api.User).Body;
-            Assert.Equal(new[] { "alice:alice@jalredex.local", "bob:bob@jalredex.local" },
+            Assert.Equal(new[] { "alice:alice@jalredex.local", "bob:bob@jalredex.local", "dave:helpdesk@jalredex.local", "erin:helpdesk@jalredex.local" },
                 users.Select(u => (string)u["UserName"] + ":" + (string)u["Email"]).OrderBy(u => u));
-            Assert.Equal(new[] { "alice", "bob" }, ((JObject)_api.Get("api/Users/Lookup", _api.User).Body).Properties().Select(p => p.Name).OrderBy(n => n));
-            Assert.Equal(new[] { "alice@jalredex.local", "bob@jalredex.local" },
+            Assert.Equal(new[] { "alice", "bob", "dave", "erin" }, ((JObject)_api.Get("api/Users/Lookup", _api.User).Body).Properties().Select(p => p.Name).OrderBy(n => n));
+            Assert.Equal(new[] { "alice@jalredex.local", "bob@jalredex.local", "helpdesk@jalredex.local" },
                 ((JObject)_api.Get("api/Users/GetUserEmailsLookup", _api.User).Body).Properties().Select(p => p.Name).OrderBy(n => n));
             Assert.Equal(HttpStatusCode.Unauthorized, _api.Get("api/Users/GetUsers", null).Status);
         }

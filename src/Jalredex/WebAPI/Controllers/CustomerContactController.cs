@@ -44,7 +44,7 @@ namespace Jalredex.WebAPI.Controllers
             var customerContacts = _odataRepo.CustomerContacts().Where(i => i.IsActive == true).ToList().AsQueryable();
             if (customerContacts.ToList().Count == 0)
             {
-                return BadRequest(ModelState);
+                return Ok(customerContacts);
             }
             return Ok(customerContacts);
         }
@@ -140,17 +140,19 @@ namespace Jalredex.WebAPI.Controllers
 
             if (identity != null && !string.IsNullOrWhiteSpace(identity.Name))
             {
-                patch.TrySetPropertyValue("UpdatedBy", identity.Name);
+                customerContact.UpdatedBy = identity.Name;
             }
 
-            patch.TrySetPropertyValue("UpdatedDate", DateTime.UtcNow.ToUniversalTime());
+            customerContact.UpdatedDate = DateTime.UtcNow.ToUniversalTime();
 
             try
             {
                 _odataRepo.SaveChanges();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ModelState.AddModelError("Error while saving", ex);
+                return BadRequest(ModelState);
             }
 
             return Ok(customerContact);
