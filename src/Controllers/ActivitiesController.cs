@@ -23,15 +23,15 @@ namespace Jalredex.TicketingSystem.API.Controllers
                 && options.Filter.FilterClause != null
                 && options.Filter.RawValue.ToLower().Contains("ticketnumber"))
             {
-                Dictionary<string, object> _filterNode = new Dictionary<string, object>();
-                Helper.ODataQueryOptionsBuilder.TryNodeValue(options.Filter.FilterClause.Expression, _filterNode);
+                Dictionary<string, object> filterNode = new Dictionary<string, object>();
+                Helper.ODataQueryOptionsBuilder.TryNodeValue(options.Filter.FilterClause.Expression, filterNode);
 
-                if (_filterNode != null
-                   && _filterNode.Count() > 0
-                   && _filterNode.ContainsKey("TicketNumber")
+                if (filterNode != null
+                   && filterNode.Count() > 0
+                   && filterNode.ContainsKey("TicketNumber")
                     )
                 {
-                    filterValue = _filterNode["TicketNumber"].ToString();
+                    filterValue = filterNode["TicketNumber"].ToString();
                 }
             }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Dynamic;
-using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Runtime.Caching;
@@ -28,7 +27,6 @@ namespace Jalredex.TicketingSystem.API.Controllers
             // lowercased so it matches the lowercased owner and follower names in the Contains
             // checks.
             user = string.IsNullOrEmpty(user) ? "" : user.ToLower();
-            var currentUser = RequestContext.Principal.Identity;
 
             Dictionary<string, IFilterOption> myObj = new Dictionary<string, IFilterOption>();
             myObj.Add("Status", new FilterOption { type = "contains", filter = "In Progress" });
@@ -108,7 +106,7 @@ namespace Jalredex.TicketingSystem.API.Controllers
             var OpenTickets = new Dashboard();
             var HighPriority = new Dashboard();
             var TicketsOverdue = new Dashboard();
-            var Critcs = new Dashboard();
+            var CriticalTickets = new Dashboard();
             var FollowTickets = new Dashboard();
             if (string.IsNullOrEmpty(user))
             {
@@ -139,7 +137,7 @@ namespace Jalredex.TicketingSystem.API.Controllers
                     QuerystringUrl = overdueQueryParameter
                 };
 
-                Critcs = new Dashboard()
+                CriticalTickets = new Dashboard()
                 {
                     DashboardID = 4,
                     Header = "Critical",
@@ -184,7 +182,7 @@ namespace Jalredex.TicketingSystem.API.Controllers
                     QuerystringUrl = overdueQueryParameter
                 };
 
-                Critcs = new Dashboard()
+                CriticalTickets = new Dashboard()
                 {
                     DashboardID = 4,
                     Header = "Critical",
@@ -205,7 +203,7 @@ namespace Jalredex.TicketingSystem.API.Controllers
             dashboards.Add(OpenTickets);
             dashboards.Add(HighPriority);
             dashboards.Add(TicketsOverdue);
-            dashboards.Add(Critcs);
+            dashboards.Add(CriticalTickets);
             dashboards.Add(FollowTickets);
 
             return this.Ok(dashboards);
@@ -249,9 +247,6 @@ namespace Jalredex.TicketingSystem.API.Controllers
         [Route("OpenvsClosed")]
         public IHttpActionResult GetOpenvsClosed()
         {
-            // Unused by the response below; each result row sends an empty Month.
-            string[] months = CultureInfo.CurrentCulture.DateTimeFormat.MonthNames;
-
             var currentUser = RequestContext.Principal.Identity;
 
             var queryTickets = GetTicketsList().AsQueryable();
@@ -332,7 +327,7 @@ namespace Jalredex.TicketingSystem.API.Controllers
         public IHttpActionResult OpenTicketStatus(DateTimeOffset localDateTime, string users = "")
         {
 
-            var times = new List<GetOpenTicketStatus_Result>();
+            var statuses = new List<GetOpenTicketStatus_Result>();
             var queryTickets = GetTicketsList().AsQueryable();
 
             int allCount = 0;
@@ -345,7 +340,7 @@ namespace Jalredex.TicketingSystem.API.Controllers
                     Overdue = queryTickets.Where(i => i.DueDateOffset <= localDateTime.AddDays(-1) && i.Status == "In Progress" && i.Priority == "High").Count(),
                     Totalcount = queryTickets.Where(i => i.Priority == "High" && i.Status == "In Progress").Count()
                 };
-                times.Add(High);
+                statuses.Add(High);
                 // Totalcount comes back as a nullable or wider type, so it is cast to int before
                 // being summed; Total's Totalcount is the sum of the four named priorities, so
                 // open tickets of any other priority are left out of it.
@@ -357,7 +352,7 @@ namespace Jalredex.TicketingSystem.API.Controllers
                     Overdue = queryTickets.Where(i => i.DueDateOffset <= localDateTime.AddDays(-1) && i.Status == "In Progress" && i.Priority == "Low").Count(),
                     Totalcount = queryTickets.Where(i => i.Priority == "Low" && i.Status == "In Progress").Count()
                 };
-                times.Add(Low);
+                statuses.Add(Low);
                 allCount = allCount + (int)Low.Totalcount;
 
                 var Medium = new GetOpenTicketStatus_Result
@@ -366,7 +361,7 @@ namespace Jalredex.TicketingSystem.API.Controllers
                     Overdue = queryTickets.Where(i => i.DueDateOffset <= localDateTime.AddDays(-1) && i.Status == "In Progress" && i.Priority == "Medium").Count(),
                     Totalcount = queryTickets.Where(i => i.Priority == "Medium" && i.Status == "In Progress").Count()
                 };
-                times.Add(Medium);
+                statuses.Add(Medium);
                 allCount = allCount + (int)Medium.Totalcount;
 
                 var Normal = new GetOpenTicketStatus_Result
@@ -375,17 +370,16 @@ namespace Jalredex.TicketingSystem.API.Controllers
                     Overdue = queryTickets.Where(i => i.DueDateOffset <= localDateTime.AddDays(-1) && i.Status == "In Progress" && i.Priority == "Normal").Count(),
                     Totalcount = queryTickets.Where(i => i.Priority == "Normal" && i.Status == "In Progress").Count()
                 };
-                times.Add(Normal);
+                statuses.Add(Normal);
                 allCount = allCount + (int)Normal.Totalcount;
 
                 var Total = new GetOpenTicketStatus_Result
                 {
                     Name = "Total",
-                    Overdue = queryTickets.Where(i => i.DueDateOffset <= localDateTime.AddDays(-1) && i.Status == "In Progress"
-                    & i.Status == "In Progress").Count(),
+                    Overdue = queryTickets.Where(i => i.DueDateOffset <= localDateTime.AddDays(-1) && i.Status == "In Progress").Count(),
                     Totalcount = allCount
                 };
-                times.Add(Total);
+                statuses.Add(Total);
             }
             else
             {
@@ -396,7 +390,7 @@ namespace Jalredex.TicketingSystem.API.Controllers
                     Overdue = queryTickets.Where(i => i.DueDateOffset <= localDateTime.AddDays(-1) && i.Priority == "High" && i.Status == "In Progress" && owners.Contains(i.Owner.ToLower())).Count(),
                     Totalcount = queryTickets.Where(i => i.Priority == "High" && i.Status == "In Progress" && owners.Contains(i.Owner.ToLower())).Count()
                 };
-                times.Add(High);
+                statuses.Add(High);
                 allCount = allCount + (int)High.Totalcount;
 
                 var Low = new GetOpenTicketStatus_Result
@@ -405,7 +399,7 @@ namespace Jalredex.TicketingSystem.API.Controllers
                     Overdue = queryTickets.Where(i => i.DueDateOffset <= localDateTime.AddDays(-1) && i.Priority == "Low" && i.Status == "In Progress" && owners.Contains(i.Owner.ToLower())).Count(),
                     Totalcount = queryTickets.Where(i => i.Priority == "Low" && i.Status == "In Progress" && owners.Contains(i.Owner.ToLower())).Count()
                 };
-                times.Add(Low);
+                statuses.Add(Low);
                 allCount = allCount + (int)Low.Totalcount;
 
                 var Medium = new GetOpenTicketStatus_Result
@@ -414,7 +408,7 @@ namespace Jalredex.TicketingSystem.API.Controllers
                     Overdue = queryTickets.Where(i => i.DueDateOffset <= localDateTime.AddDays(-1) && i.Priority == "Medium" && i.Status == "In Progress" && owners.Contains(i.Owner.ToLower())).Count(),
                     Totalcount = queryTickets.Where(i => i.Priority == "Medium" && i.Status == "In Progress" && owners.Contains(i.Owner.ToLower())).Count()
                 };
-                times.Add(Medium);
+                statuses.Add(Medium);
                 allCount = allCount + (int)Medium.Totalcount;
 
                 var Normal = new GetOpenTicketStatus_Result
@@ -423,7 +417,7 @@ namespace Jalredex.TicketingSystem.API.Controllers
                     Overdue = queryTickets.Where(i => i.DueDateOffset <= localDateTime.AddDays(-1) && i.Priority == "Normal" && i.Status == "In Progress" && owners.Contains(i.Owner.ToLower())).Count(),
                     Totalcount = queryTickets.Where(i => i.Priority == "Normal" && i.Status == "In Progress" && owners.Contains(i.Owner.ToLower())).Count()
                 };
-                times.Add(Normal);
+                statuses.Add(Normal);
                 allCount = allCount + (int)Normal.Totalcount;
 
                 var Total = new GetOpenTicketStatus_Result
@@ -432,10 +426,10 @@ namespace Jalredex.TicketingSystem.API.Controllers
                     Overdue = queryTickets.Where(i => i.DueDateOffset <= localDateTime.AddDays(-1) && i.Status == "In Progress" && owners.Contains(i.Owner.ToLower())).Count(),
                     Totalcount = allCount
                 };
-                times.Add(Total);
+                statuses.Add(Total);
             }
 
-            return Ok(times);
+            return Ok(statuses);
         }
 
         [Route("OpenTicketCountByUsers")]
@@ -461,10 +455,10 @@ namespace Jalredex.TicketingSystem.API.Controllers
             var TodayCounts = queryTickets.Where(x => x.Owner.ToLower().Contains(currentUser.Name.ToLower()) && x.DueDateOffset >= localDateTime
            && x.DueDateOffset <= localDateTime.AddDays(1) && x.Status == "In Progress").Count();
 
-            var DaysCounts = queryTickets.Where(x => x.Owner.ToLower().Contains(currentUser.Name.ToLower()) && x.DueDateOffset > localDateTime.AddDays(1)
+            var ThreeDaysCounts = queryTickets.Where(x => x.Owner.ToLower().Contains(currentUser.Name.ToLower()) && x.DueDateOffset > localDateTime.AddDays(1)
             && x.DueDateOffset <= localDateTime.AddDays(4) && x.Status == "In Progress").Count();
 
-            var DaysCount = queryTickets.Where(x => x.Owner.ToLower().Contains(currentUser.Name.ToLower()) && x.DueDateOffset > localDateTime.AddDays(4)
+            var TenDaysCounts = queryTickets.Where(x => x.Owner.ToLower().Contains(currentUser.Name.ToLower()) && x.DueDateOffset > localDateTime.AddDays(4)
           && x.DueDateOffset <= localDateTime.AddDays(10) && x.Status == "In Progress").Count();
 
             Dictionary<string, IFilterOption> mytoday = new Dictionary<string, IFilterOption>();
@@ -515,9 +509,9 @@ namespace Jalredex.TicketingSystem.API.Controllers
             IDictionary<string, object> activeItems = (IDictionary<string, object>)active;
             activeItems.Add("today", TodayCounts);
             activeItems.Add("todayQuery", queryParameterToday);
-            activeItems.Add("3 Days", DaysCounts);
+            activeItems.Add("3 Days", ThreeDaysCounts);
             activeItems.Add("3daysQuery", queryParameterDays);
-            activeItems.Add("4-10 Days", DaysCount);
+            activeItems.Add("4-10 Days", TenDaysCounts);
             activeItems.Add("10daysQuery", queryParameter10Days);
 
             return Ok(activeItems);

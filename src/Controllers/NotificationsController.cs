@@ -11,7 +11,7 @@ using Jalredex.TicketingSystem.Notification;
 namespace Jalredex.TicketingSystem.API.Controllers
 {
     /// <summary>
-    /// Notificationr controller.
+    /// Notifications controller.
     /// </summary>
     /// <seealso cref="System.Web.Http.ApiController" />
     [JwtAuthentication]

@@ -11,12 +11,12 @@ namespace Jalredex.TicketingSystem.API.Controllers
     public class PushtoIntutiveController : ApiController
     {
         private readonly IPushtoIntutiveRepository _pushIntuitiveRepo;
-        private readonly IOdataRepository _iodataRepo;
+        private readonly IOdataRepository _odataRepo;
 
-        public PushtoIntutiveController(IPushtoIntutiveRepository _IpushIntRepo, IOdataRepository _IodataRepo)
+        public PushtoIntutiveController(IPushtoIntutiveRepository pushIntuitiveRepo, IOdataRepository odataRepo)
         {
-            _pushIntuitiveRepo = _IpushIntRepo;
-            _iodataRepo = _IodataRepo;
+            _pushIntuitiveRepo = pushIntuitiveRepo;
+            _odataRepo = odataRepo;
         }
 
         [HttpGet, ActionName("CustomerType")]
@@ -49,21 +49,21 @@ namespace Jalredex.TicketingSystem.API.Controllers
 
         public IHttpActionResult Post(PushtoIntutive pushtoIntutive)
         {
-            var _result = new EntityModel.TTS_uspAddNewCustomer_Result();
+            var result = new EntityModel.TTS_uspAddNewCustomer_Result();
             if (!ModelState.IsValid)
             {
                 return BadRequest(ModelState);
             }
             try
             {
-                _result = _pushIntuitiveRepo.Add(pushtoIntutive);
+                result = _pushIntuitiveRepo.Add(pushtoIntutive);
 
-                _iodataRepo.UpdateCustomerContactIntuitiveID(pushtoIntutive.CustomerInformation.CustomerInformationID, _result.customerid, _result.contactid);
+                _odataRepo.UpdateCustomerContactIntuitiveID(pushtoIntutive.CustomerInformation.CustomerInformationID, result.customerid, result.contactid);
             }
             catch (Exception ex)
             {
                 ModelState.AddModelError("Error while saving", ex);
-                return BadRequest(ModelState.Values.SingleOrDefault().Errors.SingleOrDefault().Exception.ToString() + " " + _result.contactid + "," + _result.customerid);
+                return BadRequest(ModelState.Values.SingleOrDefault().Errors.SingleOrDefault().Exception.ToString() + " " + result.contactid + "," + result.customerid);
             }
             return Ok(pushtoIntutive);
         }

@@ -27,10 +27,10 @@ namespace Jalredex.WebAPI.Controllers
         /// <summary>
         /// A main entry point to this controller.
         /// </summary>
-        /// <param name="_IodataRepo"></param>
-        public CustomerContactController(IOdataRepository _IodataRepo)
+        /// <param name="odataRepo"></param>
+        public CustomerContactController(IOdataRepository odataRepo)
         {
-            this._odataRepo = _IodataRepo;
+            this._odataRepo = odataRepo;
         }
 
         #region GET
@@ -95,9 +95,9 @@ namespace Jalredex.WebAPI.Controllers
                 customerContact.CreatedBy = identity.Name;
             }
 
-            customerContact.CreatedDate = DateTime.UtcNow.ToUniversalTime();
+            customerContact.CreatedDate = DateTime.UtcNow;
             customerContact.IsActive = true;
-            customerContact.UpdatedDate = DateTime.UtcNow.ToUniversalTime();
+            customerContact.UpdatedDate = DateTime.UtcNow;
 
             _odataRepo.Add(customerContact);
 
@@ -143,7 +143,7 @@ namespace Jalredex.WebAPI.Controllers
                 customerContact.UpdatedBy = identity.Name;
             }
 
-            customerContact.UpdatedDate = DateTime.UtcNow.ToUniversalTime();
+            customerContact.UpdatedDate = DateTime.UtcNow;
 
             try
             {
@@ -190,7 +190,7 @@ namespace Jalredex.WebAPI.Controllers
                 customerContact.UpdatedBy = identity.Name;
             }
 
-            customerContact.UpdatedDate = DateTime.UtcNow.ToUniversalTime();
+            customerContact.UpdatedDate = DateTime.UtcNow;
 
 
             if (_odataRepo.Update(customerContact, updatedEntity))
@@ -242,7 +242,7 @@ namespace Jalredex.WebAPI.Controllers
                 customerContact.UpdatedBy = identity.Name;
             }
 
-            customerContact.UpdatedDate = DateTime.UtcNow.ToUniversalTime();
+            customerContact.UpdatedDate = DateTime.UtcNow;
             customerContact.IsActive = false;
             _odataRepo.SaveChanges();
 
