@@ -11,8 +11,6 @@ namespace Jalredex.TicketingSystem.API
     {
         public static void Register()
         {
-            var thisAssembly = typeof(SwaggerConfig).Assembly;
-
             GlobalConfiguration.Configuration 
                 .EnableSwagger(c => c.SingleApiVersion("v1", "Jalredex.TicketingSystem.API"))
                 .EnableSwaggerUi(c => {

@@ -72,10 +72,6 @@ namespace Jalredex.TicketingSystem.API
             builder.EntityType<Jalredex.TicketingSystem.API.Models.ActivityHistory>().HasKey(x => x.ActivityLogID);
             builder.EntityType<EmailHistory>().HasKey(x => x.ID);
 
-            builder.EntitySet<Jalredex.TicketingSystem.EntityModel.CustomerContact>("CustomerContact");
-            builder.EntitySet<uspGetTickets_Result>("Tickets");
-            builder.EntitySet<CommentDto>("Comments");
-            builder.EntitySet<Jalredex.TicketingSystem.API.Models.ActivityHistory>("Activities");
             builder.EntitySet<EmailHistory>("EmailHistories");
             builder.EntitySet<TicketAttachment>("Attachments");
 

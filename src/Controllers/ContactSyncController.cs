@@ -25,10 +25,10 @@ namespace Jalredex.TicketingSystem.API.Controllers
             DateTime syncDate = DateTime.UtcNow;
             try
             { 
-                CustomerContactSyncLog lsLogDetails = _repo.GetLastRunCustomerSyncLog();
-                if (lsLogDetails != null)
+                CustomerContactSyncLog lastSyncLog = _repo.GetLastRunCustomerSyncLog();
+                if (lastSyncLog != null)
                 {
-                    syncDate = lsLogDetails.SyncDate.HasValue ? lsLogDetails.SyncDate.Value : DateTime.UtcNow;
+                    syncDate = lastSyncLog.SyncDate.HasValue ? lastSyncLog.SyncDate.Value : DateTime.UtcNow;
                 }
 
                 int newDataCount = 0;
@@ -36,12 +36,12 @@ namespace Jalredex.TicketingSystem.API.Controllers
 
                 if (custContacts.Count() == 0)
                 {
-                    resp = string.Format("No new/modified customer contact found to sync with TTS");
+                    resp = "No new/modified customer contact found to sync with TTS";
                 }
 
                 if (custContacts.Count() > 0 && _repo.InsertOrUpdateTTSCustomerContact(custContacts, GetCurrentUser(), newDataCount))
                 {                    
-                    resp = string.Format("Customer Contacts Synced Successfully");
+                    resp = "Customer Contacts Synced Successfully";
                 }
             }
             catch(Exception e)
@@ -57,18 +57,17 @@ namespace Jalredex.TicketingSystem.API.Controllers
         public IHttpActionResult SyncInitialCustomerContact()
         {
             string resp = "Error Occurred";
-            DateTime actionDateTime = DateTime.UtcNow;
             int newDataCount = 0;
             List<CustomerContactDto> custContacts = _repo.GetAllCustomerContactsFromIntutive(GetCurrentUser(), out newDataCount);
 
             if (custContacts.Count() == 0)
             {
-                resp = string.Format("No new/modified customer contact found to sync with TTS");
+                resp = "No new/modified customer contact found to sync with TTS";
             }
 
             if (custContacts.Count() > 0 && _repo.InsertOrUpdateTTSCustomerContact(custContacts, GetCurrentUser(), newDataCount))
             {                
-                resp = string.Format("Customer Contacts Synced Successfully");
+                resp = "Customer Contacts Synced Successfully";
             }
             
             return Ok(resp);

@@ -34,15 +34,6 @@ namespace Jalredex.TicketingSystem.API.Controllers
         {
             var user = new User();
             var lookup = new Dictionary<string, object>();
-
-            string customerName = string.Empty;
-            // customerName is read but never used to filter the lookup, so every caller gets the
-            // same full list.
-            IIdentity identity = RequestContext.Principal.Identity;
-            if (identity != null && !string.IsNullOrWhiteSpace(identity.Name))
-            {
-                customerName = identity.Name;
-            }
             userlist = user.GetAllUsers();
             foreach (var item in userlist)
             {
@@ -64,13 +55,6 @@ namespace Jalredex.TicketingSystem.API.Controllers
         {
             var user = new User();
             var lookup = new Dictionary<string, object>();
-
-            string customerName = string.Empty;
-            IIdentity identity = RequestContext.Principal.Identity;
-            if (identity != null && !string.IsNullOrWhiteSpace(identity.Name))
-            {
-                customerName = identity.Name;
-            }
             userlist = user.GetAllUsers();
             foreach (var item in userlist)
             {
@@ -89,8 +73,6 @@ namespace Jalredex.TicketingSystem.API.Controllers
         [ActionName("GetUserEnabledTicketListColumns")]
         public List<Jalredex.TicketingSystem.EntityModel.uspGetUserEnabledColumns_Result> GetUserEnabledTicketListColumns()
         {
-            var enabledColumns = new List<uspGetUserEnabledColumns_Result>();
-
             string activeUser = string.Empty;
             IIdentity identity = RequestContext.Principal.Identity;
             // With no named identity activeUser stays empty, and the repository is queried with an
@@ -99,7 +81,7 @@ namespace Jalredex.TicketingSystem.API.Controllers
             {
                 activeUser = identity.Name;
             }
-            enabledColumns = _ticketRepo.GetUserEnabledTicketListColumnList(activeUser);
+            var enabledColumns = _ticketRepo.GetUserEnabledTicketListColumnList(activeUser);
 
             return enabledColumns;
         }
@@ -109,8 +91,6 @@ namespace Jalredex.TicketingSystem.API.Controllers
         [ActionName("UpdateUserEnabledTicketListColumns")]
         public void UpdateUserEnabledTicketListColumns(List<string> enabledCols)
         {
-            var enabledColumns = new Dictionary<string, object>();
-
             string activeUser = string.Empty;
             IIdentity identity = RequestContext.Principal.Identity;
             // As with the read, an unnamed identity passes an empty user name to the update.

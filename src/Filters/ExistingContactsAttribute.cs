@@ -18,7 +18,7 @@ namespace Jalredex.TicketingSystem.API.Filters
                 //In any case if we endup with FirstName and lastname both empty as its custom we cannot rely on that so reject any such requests.
                 if (string.IsNullOrEmpty(customerContact.ContactFirstName) && string.IsNullOrEmpty(customerContact.ContactLastName))
                 {
-                    return new ValidationResult($"Combination of Customer First Name and Customer Last Name cannot be empty.");
+                    return new ValidationResult("Combination of Customer First Name and Customer Last Name cannot be empty.");
                 }
 
                 //Check all the combinations to see if there is a match.
@@ -29,16 +29,12 @@ namespace Jalredex.TicketingSystem.API.Filters
 
                 if (!string.IsNullOrEmpty(customerContact.PhoneNumber) && query.Any(i => i.PhoneNumber == customerContact.PhoneNumber))
                 {
-                    ValidationResult vr = new ValidationResult($"Phone Number {customerContact.PhoneNumber} already exist");
-
-                    return vr;
+                    return new ValidationResult($"Phone Number {customerContact.PhoneNumber} already exist");
                 }
 
                 if (!string.IsNullOrEmpty(customerContact.Email) && query.Any(i => i.Email == customerContact.Email))
                 {
-                    ValidationResult vr = new ValidationResult($"Email ID {customerContact.Email} already exist");
-
-                    return vr;
+                    return new ValidationResult($"Email ID {customerContact.Email} already exist");
                 }
             }
             catch (Exception )

@@ -23,7 +23,6 @@ namespace Jalredex.TicketingSystem.API.Filters
         {
             try
             {
-                List<ValidationResult> results = new List<ValidationResult>();
                 TicketingSystem.EntityModel.CustomerContact entity;
 
                 Microsoft.AspNet.OData.Delta<TicketingSystem.EntityModel.CustomerContact> delta = (Microsoft.AspNet.OData.Delta<TicketingSystem.EntityModel.CustomerContact>)filterContext.ActionArguments.LastOrDefault().Value;
@@ -50,7 +49,6 @@ namespace Jalredex.TicketingSystem.API.Filters
         {
             try
             {
-                List<ValidationResult> results = new List<ValidationResult>();
                 var customerContact = (TicketingSystem.EntityModel.CustomerContact)filterContext.ActionArguments.FirstOrDefault().Value;
                 IQueryable<CustomerContact> query = _odataRepo.CustomerContacts().AsQueryable();
 
