@@ -42,10 +42,6 @@ namespace Jalredex.WebAPI.Controllers
         public IHttpActionResult Get()
         {
             var customerContacts = _odataRepo.CustomerContacts().Where(i => i.IsActive == true).ToList().AsQueryable();
-            if (customerContacts.ToList().Count == 0)
-            {
-                return Ok(customerContacts);
-            }
             return Ok(customerContacts);
         }
 
